@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Any object carrying this component is guaranteed an AudioSource.
+/// </summary>
+[RequireComponent (typeof (AudioSource))]
+public class MovieManager : MonoBehaviour
+{
+}
