@@ -307,7 +307,7 @@ public class EnemyBase : Enemy
 	/// This does nothing when the requested state is already current. Otherwise it replaces any
 	/// pending state and delay, so the last call in a frame wins.
 	/// </summary>
-	protected void ChangeState(State state, float time)
+	protected void ChangeState(State state, float time = 0.0f)
 	{
 		if(stateCurrent != state)
 		{

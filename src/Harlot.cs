@@ -35,7 +35,7 @@ public class Harlot : EnemyBase {
 		keysLocked = true;
 		// Every keyForLocks index must exist in keyLocks.
 		for (int i = 0; i < keyForLocks.Length; i++) { 
-			levelManager.currentLevel.keyLocks[keyForLocks[i]].required = 1;
+			LevelManager.Instance.currentLevel.keyLocks[keyForLocks[i]].required = 1;
 		}
 	}
 	

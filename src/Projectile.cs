@@ -241,4 +241,9 @@ public class Projectile : MonoBehaviour
 			
 		Destroy(gameObject);
 	}
+	
+	void OnDestroy ()
+	{
+		transform.root.SendMessage("RemoveProjectile", SendMessageOptions.DontRequireReceiver);
+	}
 }

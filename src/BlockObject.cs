@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[System.Serializable]
+public class BlockObject {
+	public GameObject go;
+}

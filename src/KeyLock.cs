@@ -1,0 +1,6 @@
+[System.Serializable]
+public class KeyLock {
+	public string name;
+	public int required;
+	public int owned;
+}

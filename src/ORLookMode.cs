@@ -1,0 +1,1 @@
+public enum ORLookMode { None, OrientToPath, Path, Point, Target }

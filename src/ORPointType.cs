@@ -1,0 +1,1 @@
+public enum ORPointType { Vector3, Transform }
