@@ -35,7 +35,7 @@ namespace UnityEngine
 		public bool playAutomatically = true;
 		List<AnimationState> states = new List<AnimationState>();
 		AnimationClip defaultClip;
-		WrapMode mode;
+		WrapMode defaultWrap;
 		bool started;
 
 		public AnimationClip clip
@@ -46,8 +46,8 @@ namespace UnityEngine
 
 		public WrapMode wrapMode
 		{
-			get { return mode; }
-			set { mode = value; foreach(AnimationState s in states) s.wrapMode = value; }
+			get { return defaultWrap; }
+			set { defaultWrap = value; foreach(AnimationState s in states) s.wrapMode = value; }
 		}
 
 		public AnimationState this[string name]
@@ -60,7 +60,7 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			AnimationState s = this[newName];
-			if(s == null) states.Add(s = new AnimationState { name = newName, wrapMode = mode });
+			if(s == null) states.Add(s = new AnimationState { name = newName, wrapMode = defaultWrap });
 			s.clip = clip;
 		}
 
@@ -130,7 +130,7 @@ namespace UnityEngine
 					s.weight = Mathf.Abs(s.fadeTo - s.weight) <= step ? s.fadeTo : s.weight + (s.fadeTo > s.weight ? step : -step);
 					if(s.weight == s.fadeTo) { s.fadeSpeed = 0f; if(s.fadeTo == 0f) { StopState(s); continue; } }
 				}
-				WrapMode m = s.wrapMode != WrapMode.Default ? s.wrapMode : mode;
+				WrapMode m = s.wrapMode != WrapMode.Default ? s.wrapMode : defaultWrap;
 				if((m == WrapMode.Once || m == WrapMode.Default) && (s.speed >= 0f ? s.time >= s.length : s.time <= 0f)) StopState(s);
 			}
 		}

@@ -1,5 +1,6 @@
 // Part of the engine stand-in (UnityEngine): GameObject.
 using System;
+using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -56,6 +57,17 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_go = this;
 			m_comps.Add(c);
+			// As Unity's serializer does, a script's serialized strings, arrays and lists are never null.
+			if(type.Assembly != typeof(Object).Assembly)
+				for(Type t = type; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+					foreach(FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if(Object.Serialized(f) && f.GetValue(c) == null)
+						{
+							Type ft = f.FieldType;
+							if(ft == typeof(string)) f.SetValue(c, "");
+							else if(ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+							else if(ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+						}
 			if(EngineHost.s_buildDepth > 0) { c.m_held = true; EngineHost.s_buildList.Add(c); }
 			return c;
 		}
