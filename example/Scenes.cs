@@ -89,7 +89,6 @@ public static class Scenes
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
 		cam.AddComponent<AudioManager>();
-		cam.AddComponent<PlayerCamera>();
 		return cam;
 	}
 
@@ -104,6 +103,7 @@ public static class Scenes
 		GameObject sword = EngineHost.NewPrefab("Sword");
 		sword.AddComponent<BoxCollider>().isTrigger = true;
 		sword.AddComponent<Renderer>();
+		sword.AddComponent<MeleeWeaponTrail>();
 		sword.AddComponent<DamageOther>();
 		EngineHost.RegisterResource("Sword", sword);
 
@@ -149,10 +149,11 @@ public static class Scenes
 		return go.AddComponent<T>();
 	}
 
-	// The level scene: its manager with the HUD, the joystick and a checkpoint; the hero is spawned by LevelManager.
+	// The level scene: its camera following the hero, its manager with the HUD, the joystick and a checkpoint; the hero is
+	// spawned by LevelManager.
 	public static LevelManager LevelScene()
 	{
-		Camera();
+		Camera().AddComponent<PlayerCamera>();
 		GameObject hud = new GameObject("HUD");
 		Joystick stick = Hud<Joystick>(hud.transform, "Joystick");
 		stick.guiCamera = hud.AddComponent<Camera>();

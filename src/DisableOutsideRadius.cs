@@ -123,6 +123,7 @@ public class DisableOutsideRadius : MonoBehaviour {
 	}
 	
 	void OnMessage( string message ) {
+		if ( isEnabled ) return;
 		//add message to array
 		for ( int i=0; i<messages.Length; i++ ) {
 			if ( messages[ i ] == null ) {

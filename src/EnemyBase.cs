@@ -161,6 +161,7 @@ public class EnemyBase : Enemy
 			// counts itself, and OnDestroy or OnDestroyLimited gives the slot back.
 			if(levelManager.limitedEnemyCount >= levelManager.limitedEnemyMax)
 			{
+				limitedEnemy = false;
 				Destroy(gameObject);
 				return;
 			}

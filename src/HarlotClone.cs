@@ -74,10 +74,10 @@ public class HarlotClone : MonoBehaviour
 		stateNext = State.ATTACK;
 		audioManager = AudioManager.Instance;
 		controller = HarlotController.Instance;
-		myAnimation[animAttack].wrapMode = WrapMode.ClampForever;
+		myAnimation[animAttack].wrapMode = WrapMode.Once;
 		myAnimation[animIdle].wrapMode = WrapMode.Loop;
-		myAnimation[animGethit].wrapMode = WrapMode.ClampForever;
-		myAnimation[animDeath].wrapMode = WrapMode.ClampForever;	
+		myAnimation[animGethit].wrapMode = WrapMode.Once;
+		myAnimation[animDeath].wrapMode = WrapMode.Once;	
 	}
 
 	void OnEnable () 

@@ -99,8 +99,11 @@ public class LevelManager : MonoBehaviour
 		ResetPlayer();
 	}
 	
+	// The level's nightmare and language textures and lightmaps are swapped in as it starts.
 	void Start()
 	{
+		GameManager.Instance.CheckTextureSwap();
+		GameManager.Instance.CheckLightmapSwap();
 		iTween.CameraFadeAdd();
 		RestartMusic();
 	}

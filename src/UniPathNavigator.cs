@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Moves its transform along a path at velocity units per second, passing cue points on the way.
 /// Sends "OnCuePoint" and "OnNavigationEnd" to its own object; disabling it stops the movement.
+/// A path set in the scene is flown from its start without a call to Play.
 /// </summary>
 public class UniPathNavigator : MonoBehaviour {
 	public float velocity = 10f;
@@ -10,7 +11,7 @@ public class UniPathNavigator : MonoBehaviour {
 	public UniPath lookPath;
 	public Vector3 lookPoint;
 	public Transform lookTarget;
-	UniPath path;
+	public UniPath path;
 	float t;
 	
 	public void Play(UniPath movePath) {
