@@ -6,30 +6,6 @@ using UnityEngine;
 // joystick to the lock holding its key, lets the enemy come for him, and saves.
 public static class Program
 {
-	// An enemy as its prefab holds it: clips, a nav agent, a body, health, its mover and a hitbox in front.
-	static void Ghoul(Vector3 position)
-	{
-		GameObject ghoul = new GameObject("Ghoul");
-		ghoul.transform.position = position;
-		Animation anim = ghoul.AddComponent<Animation>();
-		foreach (string clip in new string[] { "idle", "chase", "attack", "death" })
-			anim.AddClip(Scenes.Clip(clip, 0.5f), clip);
-		ghoul.AddComponent<NavMeshAgent>();
-		Rigidbody body = ghoul.AddComponent<Rigidbody>();
-		body.useGravity = false;
-		body.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
-		ghoul.AddComponent<HealthController>();
-		ghoul.AddComponent<EnemyMoveController>();
-		EnemyBase enemy = ghoul.AddComponent<EnemyBase>();
-		enemy.enemyName = "Ghoul";
-		enemy.stateNext = Enemy.State.IDLE;
-		GameObject hitbox = new GameObject("Hitbox");
-		hitbox.transform.parent = ghoul.transform;
-		hitbox.transform.localPosition = new Vector3(0f, 1f, 1f);
-		hitbox.AddComponent<BoxCollider>().isTrigger = true;
-		hitbox.AddComponent<EnemyHitbox>().damage = 10f;
-	}
-
 	public static void Main()
 	{
 		GameManager gm = Scenes.Boot();
@@ -44,7 +20,7 @@ public static class Program
 			anim.clip = anim["open"].clip;
 			door = lockObject.AddComponent<Lock>();
 			door.sfxOpen = new AudioClip[0];
-			Ghoul(new Vector3(3f, 0f, 16f));
+			Scenes.Enemy("Ghoul", new Vector3(3f, 0f, 16f));
 		});
 		Transform hero = lm.playerTransform;
 		Console.WriteLine("level " + Application.loadedLevelName + ", hero " + hero.name + " at " + hero.position);

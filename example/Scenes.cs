@@ -183,6 +183,37 @@ public static class Scenes
 		return lm;
 	}
 
+	// An enemy as its prefab holds it: clips, a body, a nav agent, health, its mover and, in front, a melee hitbox.
+	public static EnemyBase Enemy(string name, Vector3 position, bool hitbox = true)
+	{
+		GameObject go = new GameObject(name);
+		go.tag = "Enemy";
+		go.transform.position = position;
+		Animation anim = go.AddComponent<Animation>();
+		foreach (string clip in new string[] { "idle", "chase", "attack", "shoot", "gethit", "death" })
+			anim.AddClip(Clip(clip, 0.5f), clip);
+		go.AddComponent<Renderer>().material = new Material(Shader.Find("Diffuse"));
+		go.AddComponent<NavMeshAgent>();
+		Rigidbody body = go.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		body.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
+		go.AddComponent<HealthController>();
+		go.AddComponent<EnemyMoveController>();
+		EnemyBase enemy = go.AddComponent<EnemyBase>();
+		enemy.enemyName = name;
+		enemy.stateNext = global::Enemy.State.IDLE;
+		if (hitbox)
+		{
+			GameObject box = new GameObject("Hitbox");
+			box.transform.parent = go.transform;
+			box.transform.localPosition = new Vector3(0f, 1f, 1f);
+			box.transform.localScale = new Vector3(2f, 2f, 2f);
+			box.AddComponent<BoxCollider>().isTrigger = true;
+			box.AddComponent<EnemyHitbox>().damage = 10f;
+		}
+		return enemy;
+	}
+
 	// Loads the level through the engine, as Application.LoadLevel does, and steps until the hero has entered.
 	public static LevelManager LoadLevel(System.Action extra = null)
 	{

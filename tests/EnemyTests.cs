@@ -11,37 +11,14 @@ public class MessageLog : MonoBehaviour
 
 public class EnemyTests
 {
-	// An enemy as its prefab holds it: clips, renderer, nav agent, a gravity-free body turned by the mover,
-	// health, the mover, the enemy script, and a melee hitbox in front.
+	// The level's enemy (Scenes.Enemy), quick to act.
 	static EnemyBase NewEnemy(string name, Vector3 position, bool hitbox = true)
 	{
-		GameObject go = new GameObject(name);
-		go.tag = "Enemy";
-		go.transform.position = position;
-		Animation anim = go.AddComponent<Animation>();
-		foreach (string clip in new string[] { "idle", "chase", "attack", "shoot", "gethit", "death" })
-			anim.AddClip(Scenes.Clip(clip, 0.5f), clip);
-		go.AddComponent<Renderer>().material = new Material(Shader.Find("Diffuse"));
-		go.AddComponent<NavMeshAgent>();
-		Rigidbody body = go.AddComponent<Rigidbody>();
-		body.useGravity = false;
-		body.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
-		go.AddComponent<HealthController>();
-		go.AddComponent<EnemyMoveController>();
-		EnemyBase enemy = go.AddComponent<EnemyBase>();
-		enemy.enemyName = name;
-		enemy.stateNext = Enemy.State.IDLE;
+		EnemyBase enemy = Scenes.Enemy(name, position, hitbox);
 		enemy.idleTimeMin = enemy.idleTimeMax = 0.2f;
 		enemy.chaseSpeed = 4f;
 		enemy.attackRange = 1.5f;
 		enemy.attackTime = 0.2f;
-		if (hitbox)
-		{
-			GameObject box = Child(go, "Hitbox", new Vector3(0f, 1f, 1f));
-			box.AddComponent<BoxCollider>().isTrigger = true;
-			box.transform.localScale = new Vector3(2f, 2f, 2f);
-			box.AddComponent<EnemyHitbox>().damage = 10f;
-		}
 		return enemy;
 	}
 
