@@ -23,6 +23,11 @@ public static class Scenes
 			functionNames = new string[] { function }, functionParams = new float[] { value } };
 	}
 
+	static GameFont Font(SystemLanguage language)
+	{
+		return new GameFont { language = language, font = new Font { material = new Material(Shader.Find("GUI/Text Shader")) } };
+	}
+
 	public static AnimationClip Clip(string name, float length)
 	{
 		return new AnimationClip { name = name, length = length };
@@ -44,6 +49,7 @@ public static class Scenes
 			Camera();
 			gm = new GameObject("GameManager").AddComponent<GameManager>();
 			gm.saveGamePswrd = "secret";
+			gm._loadingPrefabName = "LoadingDefault";
 			gm.weapons = new WeaponItem[] {
 				Weapon("Sword", true, 0, 10), Weapon("Axe", false, 100, 20) };
 			gm.consumables = new ConsumableItem[] {
@@ -58,8 +64,8 @@ public static class Scenes
 			gm.levels[0].unlocked = true;
 			gm.chests = new ChestItem[] { new ChestItem { name = "Art Chest", artwork = true }, new ChestItem { name = "Deathbat Chest" } };
 			gm.languages = new SystemLanguage[] { SystemLanguage.English, SystemLanguage.French };
-			gm.defaultFont = new GameFont { language = SystemLanguage.English };
-			gm.gameFonts = new GameFont[] { gm.defaultFont, new GameFont { language = SystemLanguage.French } };
+			gm.defaultFont = Font(SystemLanguage.English);
+			gm.gameFonts = new GameFont[] { Font(SystemLanguage.English), Font(SystemLanguage.French) };
 			gm.npcVisited = new bool[3];
 			gm.playerName = "Knight";
 			gm.weaponName = "Sword";
@@ -78,7 +84,7 @@ public static class Scenes
 
 	static LevelItem LevelItem(string name)
 	{
-		return new LevelItem { name = name, infos = Info(name), sigils = new bool[3], chests = new bool[2], tasks = new bool[2],
+		return new LevelItem { name = name, animName = "", functionName = "", keyName = "", _prefabLoadingName = "", infos = Info(name), sigils = new bool[3], chests = new bool[2], tasks = new bool[2],
 			npcStates = new int[2], keyLocks = new KeyLock[] { new KeyLock { name = "Gate Key", required = 1 } } };
 	}
 
@@ -92,9 +98,10 @@ public static class Scenes
 		return cam;
 	}
 
-	// The prefabs the game loads by name: the hero, his sword and the damage number.
+	// The prefabs the game loads by name: the hero, his sword, the damage number and the default loading screen.
 	static void RegisterPrefabs()
 	{
+		EngineHost.RegisterResource("LoadingDefault", EngineHost.NewPrefab("LoadingDefault"));
 		GameObject popup = EngineHost.NewPrefab("PopupValue");
 		popup.AddComponent<TextMesh>();
 		popup.AddComponent<Renderer>().material = new Material(Shader.Find("Transparent/Diffuse"));
@@ -142,20 +149,20 @@ public static class Scenes
 		EngineHost.RegisterResource("Knight", hero);
 	}
 
-	static T Hud<T>(Transform parent, string name) where T : Component
+	static T Child<T>(Transform parent, string name) where T : Component
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent;
 		return go.AddComponent<T>();
 	}
 
-	// The level scene: its camera following the hero, its manager with the HUD, the joystick and a checkpoint; the hero is
-	// spawned by LevelManager.
+	// The level scene: its camera following the hero, its manager with the HUD (the joystick, the pause button and menu)
+	// and a checkpoint where the hero spawns; the hero is spawned by LevelManager.
 	public static LevelManager LevelScene()
 	{
 		Camera().AddComponent<PlayerCamera>();
 		GameObject hud = new GameObject("HUD");
-		Joystick stick = Hud<Joystick>(hud.transform, "Joystick");
+		Joystick stick = Child<Joystick>(hud.transform, "Joystick");
 		stick.guiCamera = hud.AddComponent<Camera>();
 		stick.transform.position = new Vector3(-1f, 0f, 0f);
 		stick.innerRadius = 0.5f;
@@ -163,23 +170,33 @@ public static class Scenes
 		stick.joystickBase = new GameObject("JoystickBase");
 		stick.joystickBase.transform.parent = stick.transform;
 		LevelManager lm = new GameObject("LevelManager").AddComponent<LevelManager>();
-		lm.meleeButton = Hud<UIButton>(hud.transform, "Melee");
-		lm.magicButton = Hud<UIButton>(hud.transform, "Magic");
-		lm.chargeMagic = Hud<UIProgressBar>(hud.transform, "Charge");
-		lm.enemyHealthBar = Hud<UIProgressBar>(hud.transform, "EnemyHealth");
-		lm.weaponIconSprite = Hud<PackedSprite>(hud.transform, "WeaponIcon");
-		lm.consumableIconSprite = Hud<PackedSprite>(hud.transform, "ConsumableIcon");
-		lm.keyIconSprite = Hud<PackedSprite>(hud.transform, "KeyIcon");
-		lm.sigilIconSprite = Hud<PackedSprite>(hud.transform, "SigilIcon");
-		lm.consumableQuantity = Hud<SpriteText>(hud.transform, "Quantity");
-		lm.enemyNameText = Hud<SpriteText>(hud.transform, "EnemyName");
-		lm.tallyText = Hud<SpriteText>(hud.transform, "Tally");
+		lm.meleeButton = Child<UIButton>(hud.transform, "Melee");
+		lm.magicButton = Child<UIButton>(hud.transform, "Magic");
+		lm.chargeMagic = Child<UIProgressBar>(hud.transform, "Charge");
+		lm.enemyHealthBar = Child<UIProgressBar>(hud.transform, "EnemyHealth");
+		lm.weaponIconSprite = Child<PackedSprite>(hud.transform, "WeaponIcon");
+		lm.consumableIconSprite = Child<PackedSprite>(hud.transform, "ConsumableIcon");
+		lm.keyIconSprite = Child<PackedSprite>(hud.transform, "KeyIcon");
+		lm.sigilIconSprite = Child<PackedSprite>(hud.transform, "SigilIcon");
+		lm.consumableQuantity = Child<SpriteText>(hud.transform, "Quantity");
+		lm.enemyNameText = Child<SpriteText>(hud.transform, "EnemyName");
+		lm.tallyText = Child<SpriteText>(hud.transform, "Tally");
+		UIButton pause = Child<UIButton>(hud.transform, "Pause");
+		pause.scriptWithMethodToInvoke = lm;
+		pause.methodToInvoke = "Pause";
+		lm.pauseMenu = new GameObject("PauseMenu").AddComponent<PauseManager>();
+		UIButton resume = Child<UIButton>(lm.pauseMenu.transform, "Resume");
+		resume.scriptWithMethodToInvoke = lm;
+		resume.methodToInvoke = "Resume";
+		lm.pauseMenu.gameObject.SetActive(false);
 		lm.sfxButtonPress = new AudioClip { name = "click", length = 0.1f };
 		lm.music = new AudioClip { name = "music", length = 60f };
 		lm.bossMusic = new AudioClip { name = "boss", length = 60f };
-		GameObject checkpoint = new GameObject("CheckPoint");
-		checkpoint.AddComponent<BoxCollider>().isTrigger = true;
-		checkpoint.transform.position = new Vector3(0f, 0f, -5f);
+		CheckPoint checkpoint = new GameObject("CheckPoint").AddComponent<CheckPoint>();
+		checkpoint.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		checkpoint.theBase = Child<Renderer>(checkpoint.transform, "Base").gameObject;
+		checkpoint.theGlow = Child<Renderer>(checkpoint.transform, "Glow").gameObject;
+		checkpoint.glowScaleOn = Vector3.one * 2f;
 		return lm;
 	}
 

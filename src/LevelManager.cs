@@ -47,6 +47,7 @@ public class LevelManager : MonoBehaviour
 	public UIProgressBar enemyHealthBar;
 	public SpriteText enemyNameText;
 	public SpriteText tallyText;
+	public PauseManager pauseMenu;
 	
 	public AudioClip music;
 	public AudioClip bossMusic;
@@ -201,6 +202,25 @@ public class LevelManager : MonoBehaviour
 	{
 		disableInput = false;
 		disableEnemies = false;
+	}
+	
+	// The HUD's pause button invokes Pause by name, the pause menu's resume button Resume.
+	public void Pause()
+	{
+		if(!disablePause)
+			SetPaused(true);
+	}
+	
+	public void Resume()
+	{
+		SetPaused(false);
+	}
+	
+	void SetPaused(bool pause)
+	{
+		paused = pause;
+		Time.timeScale = pause ? 0 : 1;
+		pauseMenu.gameObject.SetActive(pause);
 	}
 	
 	public void ShakeScreen(float intensity, float time)

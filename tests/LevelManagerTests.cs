@@ -25,14 +25,6 @@ public class LevelManagerTests
 		return go.AddComponent<T>();
 	}
 
-	static GameObject Lit(string name, Transform parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent;
-		go.AddComponent<Renderer>();
-		return go;
-	}
-
 	[Fact]
 	public void J15_LevelStartsWithItsStateTheSpawnedHeroAndTheHud_IntroOnFirstVisitOnly()
 	{
@@ -89,17 +81,10 @@ public class LevelManagerTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// The hero touches the checkpoint where he spawns, walks on, and dies.
+	// The hero touches the scene's checkpoint where he spawns, walks on, and dies.
 	static LevelManager DieAfterCheckpoint(System.Action extra)
 	{
-		LevelManager lm = Scenes.LoadLevel(() => {
-			CheckPoint check = Add<CheckPoint>("Shrine", Vector3.zero);
-			check.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-			check.theBase = Lit("Base", check.transform);
-			check.theGlow = Lit("Glow", check.transform);
-			check.glowScaleOn = Vector3.one * 2f;
-			extra();
-		});
+		LevelManager lm = Scenes.LoadLevel(extra);
 		Input.SetTouches(new Touch(0, new Vector2(416f, 352f), TouchPhase.Moved));
 		EngineHost.Step(25);
 		Input.SetTouches();

@@ -205,7 +205,7 @@ public class LevelObjectsTests
 		Walk(10f);
 		EngineHost.Step(5); // landing on B does not send him back
 		Near(new Vector3(2f, 0f, 30f), hero.position);
-		Assert.Equal(new[] { a.transform.parent.gameObject, b.transform.parent.gameObject }, lm.playerObject.GetComponent<PlayerController>().checkpoints);
+		Assert.Equal(new[] { GameObject.Find("CheckPoint"), a.transform.parent.gameObject, b.transform.parent.gameObject }, lm.playerObject.GetComponent<PlayerController>().checkpoints);
 
 		Walk(50f);
 		EngineHost.Step(2);

@@ -48,7 +48,6 @@ public class LocalizationAndSoundTests
 	public void J07_TextSpritesItemsAndBossNameFollowTheLanguage()
 	{
 		GameManager gm = BootMenu();
-		gm.gameFonts[1].font = new Font { material = Mat("FrenchFont", null) };
 		gm.SetCurrentLanguage(SystemLanguage.French);
 		gm.locMaterials = new LocalizedMaterial[] { new LocalizedMaterial { materialName = "Bosses/BossName", languages = new LocalizedTexture[] {
 			new LocalizedTexture { language = SystemLanguage.English, fileName = "Bosses/English/BossName_en" },

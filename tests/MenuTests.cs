@@ -17,15 +17,26 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void J20_PauseMenuEquipsAWeaponAndChoosesAConsumable()
+	public void J20_PauseButtonStopsTheHeroAndTheMenuEquipsAWeaponAndChoosesAConsumable()
 	{
 		GameManager gm = Scenes.Boot();
 		PauseManager pause = null;
 		LevelManager lm = Scenes.LoadLevel(() => {
-			pause = Go("PauseMenu", 50f).AddComponent<PauseManager>();
+			pause = LevelManager.Instance.pauseMenu;
+			pause.transform.position = new Vector3(0f, 0f, 50f);
 			pause.weaponButtons = new[] { Button<WeaponButton, WeaponExpand>(pause.transform, "Sword"), Button<WeaponButton, WeaponExpand>(pause.transform, "Axe") };
 			pause.consumableButtons = new[] { Button<ConsumableButton, ConsumableExpand>(pause.transform, "Potion"), Button<ConsumableButton, ConsumableExpand>(pause.transform, "Life") };
 		});
+		UIButton pauseButton = GameObject.Find("Pause").GetComponent<UIButton>();
+		Transform hero = lm.playerTransform;
+		Input.SetTouches(new Touch(0, new Vector2(416f, 352f), TouchPhase.Moved));
+		EngineHost.Step(10);
+		Assert.True(!pause.gameObject.activeSelf && pauseButton.Press());
+		Vector3 stopped = hero.position;
+		EngineHost.Step(50);
+		Assert.True(lm.paused && Time.timeScale == 0f && pause.gameObject.activeSelf && hero.position == stopped && stopped.z > 0f);
+		Input.SetTouches();
+
 		Transform weaponParent = lm.playerObject.GetComponent<PlayerController>().weaponParent;
 		DamageOther sword = weaponParent.GetComponentInChildren<DamageOther>();
 		Assert.False(pause.weaponButtons[1].button.Press()); // the Axe is not owned yet
@@ -50,6 +61,12 @@ public class MenuTests
 		ConsumableExpand.Instance.selectButton.Press();
 		EngineHost.Step();
 		Assert.True(ConsumableExpand.Instance == null && gm.activeConsumable == gm.consumables[1] && lm.consumableQuantity.Text == "3");
+
+		GameObject.Find("Resume").GetComponent<UIButton>().Press();
+		Assert.True(!lm.paused && Time.timeScale == 1f && !pause.gameObject.activeSelf);
+		lm.disablePause = true; // the Hag's tutorial
+		pauseButton.Press();
+		Assert.True(!lm.paused && Time.timeScale == 1f && !pause.gameObject.activeSelf);
 		Clean();
 	}
 

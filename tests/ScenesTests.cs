@@ -25,7 +25,6 @@ public class ScenesTests
 			EngineHost.RegisterResource(name, prefab);
 		}
 		gm.levels[0]._prefabLoadingName = "LoadingLevel1";
-		gm._loadingPrefabName = "LoadingDefault";
 		EngineHost.RegisterScene("Loading", () => { Scenes.Camera(); new GameObject("LoadingManager").AddComponent<LoadingManager>(); });
 		EngineHost.RegisterScene(Scenes.Level, () => Scenes.LevelScene());
 		return gm;
@@ -35,7 +34,6 @@ public class ScenesTests
 	public void J06_LanguageButtonSetsLanguageAndFontThenFadesToNextLevel()
 	{
 		GameManager gm = Scenes.Boot();
-		foreach(GameFont f in gm.gameFonts) f.font = new Font();
 		GameObject gmPrefab = EngineHost.NewPrefab("GameManager");
 		gmPrefab.AddComponent<GameManager>();
 		LanguageManager manager = null;
@@ -78,6 +76,7 @@ public class ScenesTests
 		gm.SetCurrentLanguage(SystemLanguage.German);
 		Assert.Equal(SystemLanguage.English, gm.currentLanguage);
 		Assert.Same(gm.gameFonts[0], gm.currentFont);
+		Assert.NotNull(gm.currentFont.font); // the default font is released, not the English one
 	}
 
 	[Fact]
@@ -102,7 +101,6 @@ public class ScenesTests
 	public void J09_SceneWithoutOwnLoadingScreenGetsTheDefault()
 	{
 		GameManager gm = BootWithLoading();
-		gm.levels[1]._prefabLoadingName = "";
 		EngineHost.RegisterScene("Level2", () => Scenes.Camera());
 		EngineHost.RegisterScene("Map", () => Scenes.Camera());
 		gm.LoadLevel("Level2");
