@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The boss CainChild turns into. Every sigilFrequency seconds it lights its sigils for sigilTime
-/// seconds; while they are lit its own hits are undone, and only the tombstone's hits count.
+/// seconds; while they are lit it takes no hits of its own, and only the tombstone's hits count.
 /// </summary>
 public class Cain : EnemyBase {
 	private static Cain _instance;
@@ -28,6 +28,7 @@ public class Cain : EnemyBase {
 		if(!dead && sigilTimer <= 0.0f) {
 			sigilsActivated = !sigilsActivated;
 			sigilTimer = sigilsActivated ? sigilTime : sigilFrequency;
+			healthController.invincible = sigilsActivated;
 			foreach(GameObject sigil in sigils) {
 				sigil.SetActive(sigilsActivated);
 			}
@@ -39,5 +40,13 @@ public class Cain : EnemyBase {
 			restoreHealthValue = healthController.health;
 		}
 		base.Update();
+	}
+
+	// A reset destroys Cain (CainChild.OnReset); his sigils go out with him.
+	public void OnReset() {
+		base.OnReset();
+		foreach(GameObject sigil in sigils) {
+			sigil.SetActive(false);
+		}
 	}
 }

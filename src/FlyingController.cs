@@ -63,7 +63,7 @@ public class FlyingController : MonoBehaviour {
 		float steer = joystick != null ? joystick.axisX : 0.0f;
 		direction = NavigationBlock.Direction.NORMAL;
 		path = block.pathLeft == null && block.pathRight == null ? block.pathNormal : block.pathContinue;
-		if(block.pathLeft != null && (steer < 0.0f || path == null)) {
+		if(block.pathLeft != null && (steer < 0.0f || path == null && (steer == 0.0f || block.pathRight == null))) {
 			direction = NavigationBlock.Direction.LEFT;
 			path = block.pathLeft;
 		}

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Holds the Harlot fight's shared health. Whenever every clone has gone, the clones and illusions
-/// come back after appearDelay with one clone, picked at random, the real one.
+/// come back after appearDelay, each clone with the shared health and one, picked at random, the real one.
 /// </summary>
 public class HarlotController : MonoBehaviour {
 	private static HarlotController _instance;
@@ -40,6 +40,7 @@ public class HarlotController : MonoBehaviour {
 			}
 			foreach(HarlotClone clone in clones) {
 				clone.gameObject.SetActive(true);
+				clone.healthController.health = health;
 			}
 			clones[Random.Range(0, clones.Length)].SetIsReal(true);
 		}
@@ -54,9 +55,10 @@ public class HarlotController : MonoBehaviour {
 		LevelManager.Instance.ShowEnemyHealth(enemyName, health / maxHealth);
 	}
 
+	// Clones leave as they do when they vanish, so each comes back in its start state.
 	void OnReset() {
 		foreach(HarlotClone clone in clones) {
-			clone.gameObject.SetActive(false);
+			clone.SendMessage("Teleport", SendMessageOptions.DontRequireReceiver);
 		}
 		foreach(HarlotIllusion illusion in illusions) {
 			illusion.gameObject.SetActive(false);

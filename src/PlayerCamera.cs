@@ -75,6 +75,7 @@ public class PlayerCamera : MonoBehaviour {
 			timer = targetsTime[index];
 		} else {
 			targetsLook = null;
+			targetsFollow = null;
 			sequence = null;
 		}
 	}

@@ -166,6 +166,9 @@ public class BossTests
 			child.cainBossPrefab = prefab.gameObject;
 			child.cainBossPos = child.transform;
 			child.sigils = new GameObject[] { Child(child, "Sigil", false) };
+			GameObject radius = Child(child, "Radius"); // wakes him as the hero comes near
+			radius.AddComponent<SphereCollider>().radius = 24f;
+			radius.AddComponent<DisableOutsideRadius>();
 			DialogTrigger dialog = Volume<DialogTrigger>("Talk", Z(5f));
 			dialog.transform.parent = child.transform;
 			dialog.duration = 0.5f; dialog.target = child.gameObject; dialog.functionName = "DoTransform";
@@ -189,11 +192,18 @@ public class BossTests
 		Hit(cain, 30f);
 		EngineHost.Step(5);
 		Assert.Equal(70f, cain.healthController.health);
+		AssertShown(lm, "Cain", 0.7f); // the bar shows his real health
 		Hit(stone, 20f);
 		AssertShown(lm, "Cain", 0.5f);
 		EngineHost.Step(160);
 		Assert.False(cain.sigilsActivated);
-		Hit(cain, 100f);
+		EngineHost.Step(100);
+		Assert.True(cain.sigilsActivated);
+		lm.ResetObjects(); // the hero died while the sigils were lit
+		EngineHost.Step(2);
+		Assert.True(cain == null && !child.sigils[0].activeSelf);
+		EngineHost.Step(90); // the dialog again, and Cain rises anew
+		Hit(Cain.Instance, 100f);
 		AssertDefeated(gm);
 	}
 
@@ -315,7 +325,14 @@ public class BossTests
 		Hit(Shown(harlot, true), 60f);
 		AssertShown(lm, "Harlot", 0.4f);
 		EngineHost.Step(110);
-		Hit(Shown(harlot, true), 60f);
+		Assert.All(harlot.clones, c => Assert.Equal(40f, c.healthController.health)); // the decoy's own loss is gone
+		Hit(Shown(harlot, true), 30f);
+		EngineHost.Step(2);
+		lm.ResetObjects(); // the hero died while she reeled
+		harlot.gameObject.SetActive(true); // as the dummy brings her back
+		EngineHost.Step(65);
+		Assert.True(harlot.clones.All(c => c.gameObject.activeSelf)); // none came back mid-gethit to vanish unhit
+		Hit(Shown(harlot, true), 100f);
 		AssertDefeated(gm);
 	}
 

@@ -156,17 +156,27 @@ public class FlyingTests
 		anim.AddClip(Scenes.Clip("close", 100f), "close");
 		Wall wall = w.AddComponent<Wall>();
 		wall.invertedLock = true;
-		wall.lockNumber = 3;
-		LoadFlying("Portal", 20f, first, Straight("Block"), 3f);
+		wall.lockNumber = 2; // the lock of a switch at an even depth
+		GameObject fork = EngineHost.NewPrefab("Fork"); // two halls and no way on: the joystick picks the side
+		NavigationBlock nb = fork.AddComponent<NavigationBlock>();
+		nb.pathLeft = Path(fork, Vector3.zero, new Vector3(-10f, 0f, 20f));
+		nb.pathRight = Path(fork, Vector3.zero, new Vector3(10f, 0f, 20f));
+		nb.navBlocksLeft.Add(new NavBlock { go = Straight("LeftHall") });
+		nb.navBlocksRight.Add(new NavBlock { go = first });
+		LoadFlying("Portal", 60f, fork, Straight("Block"), 6f); // the hero has entered before the fork
 		FlyingLevelManager flm = FlyingLevelManager.Instance;
 
+		Input.SetTouches(new Touch(0, new Vector2(448f, 320f), TouchPhase.Moved)); // right
 		StepUntil(() => flm.playerDepth == 1);
+		Input.SetTouches();
+		StepUntil(() => flm.playerDepth == 2);
 		EngineHost.Step();
+		Assert.Equal("Switched(Clone)", Blocks().Single(b => b.blockDepth == 2 && b.isActivePath).name);
 		Wall placed = (Wall)Object.FindObjectOfType(typeof(Wall));
 		Assert.True(placed.animation.IsPlaying("close"));
-		Assert.Equal(5, Blocks().Max(b => b.blockDepth));
-		StepUntil(() => flm.playerDepth == 2);
-		Assert.Equal(1, LevelManager.Instance.currentLevel.keyLocks[3].required);
+		Assert.Equal(6, Blocks().Max(b => b.blockDepth));
+		StepUntil(() => flm.playerDepth == 3);
+		Assert.Equal(1, LevelManager.Instance.currentLevel.keyLocks[2].required);
 		Assert.True(placed.animation.IsPlaying("open"));
 		Assert.False(flm.endStarted);
 

@@ -158,6 +158,9 @@ public class MenuTests
 			look.lookTimes = new[] { 0.2f, 0f };
 			CameraOffsetTrigger offset = Trigger("Offset", 20f).AddComponent<CameraOffsetTrigger>();
 			offset.cameraOffsetFollow = new Vector3(0f, 3f, -3f);
+			CameraLookTrigger again = Trigger("LookAgain", 40f).AddComponent<CameraLookTrigger>(); // names no follow targets
+			again.lookTargets = new[] { a };
+			again.lookTimes = new[] { 0f };
 			sign = Go("Sign", 30f);
 			sign.AddComponent<ArrowSign>().dummy = Go("Dummy", 30f, sign.transform).transform;
 		});
@@ -184,6 +187,11 @@ public class MenuTests
 		Walk(0f);
 		EngineHost.Step(200);
 		Near(new Vector3(0f, 8f, -8f), Seen(cam, hero));
+		Walk(40f);
+		EngineHost.Step(200);
+		Assert.True(cam.IsLooking() && cam.targetLook == a.transform);
+		Near(new Vector3(0f, 8f, -8f), Seen(cam, hero)); // it follows the hero, not the last sequence's anchors
+		cam.LookNext();
 
 		EngineHost.Build(() => Go("Shake", 0f).AddComponent<ShakeScreen>());
 		EngineHost.Step();

@@ -126,9 +126,17 @@ namespace UnityEngine
 
 		void Send(string name, object value, bool hasArg, SendMessageOptions options, bool broadcast)
 		{
-			bool got = false;
-			foreach(GameObject g in broadcast ? Subtree() : new List<GameObject> { this }) got |= g.Deliver(name, value, hasArg);
+			bool got = broadcast ? Broadcast(name, value, hasArg) : Deliver(name, value, hasArg);
 			if(!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
+		}
+
+		// As in Unity, an object's children are looked up after its own scripts have had the message, so a script that
+		// moves a child away keeps the message from it.
+		bool Broadcast(string name, object value, bool hasArg)
+		{
+			bool got = Deliver(name, value, hasArg);
+			foreach(Transform k in m_transform.m_children.ToArray()) got |= k.gameObject.Broadcast(name, value, hasArg);
+			return got;
 		}
 
 		internal bool Deliver(string name, object value, bool hasArg)
