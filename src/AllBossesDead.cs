@@ -38,8 +38,8 @@ public class AllBossesDead : MonoBehaviour {
 				portalDelay -= Time.deltaTime;
 			else
 			{
-				// Sounds play only if at least one Update has already run, so a level loaded with
-				// the bosses already dead opens the portal silently.
+				// Sounds play only if an Update saw a boss still alive, so a level loaded with the
+				// bosses already dead opens the portal silently.
 				if (initialized)
 				{
 					if (sfxPortalOpen != null)
@@ -52,6 +52,7 @@ public class AllBossesDead : MonoBehaviour {
 			}
 		}
 		
-		initialized = true;
+		if (!completed)
+			initialized = true;
 	}
 }

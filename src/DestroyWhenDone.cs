@@ -44,6 +44,8 @@ public class DestroyWhenDone:MonoBehaviour {
 														"alpha", 0,
 														"onComplete", "DestroyIt",
 														"onCompleteTarget", gameObject));
+				// The fade starts once; the clip has to play again before another one does.
+				didAnimate = false;
 			} else {
 				DestroyIt();
 			}

@@ -153,8 +153,8 @@ public class Doppleganger : EnemyBase {
 			InitState();
 		}
 
-		// The countdown runs in every state, so it is reset to chargeTime on entering CHARGING.
-		if ( chargeTimer > 0.0f ) {
+		// The countdown runs only while chasing, and is reset to chargeTime on entering CHARGING.
+		if ( chargeTimer > 0.0f && stateCurrent == State.CHASE ) {
 			chargeTimer -= Time.deltaTime;
 		}
 

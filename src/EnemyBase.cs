@@ -152,6 +152,7 @@ public class EnemyBase : Enemy
 		// reload.
 		if(taskNum >= 0 && levelManager.currentLevel.tasks[taskNum])
 		{
+			limitedEnemy = false;
 			Destroy(gameObject);
 			return;	
 		}
@@ -708,7 +709,7 @@ public class EnemyBase : Enemy
 						}
 						else
 						{
-							attackTimer = attackTime;
+							attackTimer = Mathf.Max(attackTime, 0.01f);
 							PlayAnim(animAttacks[Random.Range(0, animAttacks.Length)]);
 						}
 					}
@@ -1174,6 +1175,8 @@ public class EnemyBase : Enemy
 			{
 				levelManager.currentLevel.keyLocks[keyForLocks[i]].required ++;
 			}
+			// With keysLockOnStart these are the locks Update takes, so Update does not take them again.
+			keysLocked = keysLockOnStart;
 			for(int i = 0; i < unlocks.Length; i ++)
 			{
 				levelManager.currentLevel.keyLocks[unlocks[i]].required ++;
@@ -1181,6 +1184,7 @@ public class EnemyBase : Enemy
 			dead = false;
 			healthController.health = healthController.maxHealth;
 			moveController.enabled = true;
+			navMeshAgent.enabled = true;
 			if(rigidbody != null)
 			{
 				rigidbody.isKinematic = false;

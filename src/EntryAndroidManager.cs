@@ -39,7 +39,7 @@ public class EntryAndroidManager : MonoBehaviour {
 				yield return null;
 
 			if (www.error != null)
-				Application.LoadLevel("Entry");
+				Debug.Log("The expansion file could not be loaded: " + www.error);
 			else
 				Application.LoadLevel("Entry");
 		}

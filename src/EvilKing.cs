@@ -151,9 +151,8 @@ public class EvilKing : EnemyBase {
 				break;
 			case State.DEATH:
 				myTransform.position = spawnPosition;
-				// Turns toward playerMoveToEnter, which is dereferenced here before the later null
-				// check.
-				myTransform.LookAt(playerMoveToEnter.position);
+				// Turns toward playerMoveToEnter, when one is set.
+				if (playerMoveToEnter != null) myTransform.LookAt(playerMoveToEnter.position);
 				
 				if (followTargetsEnter.Length > 0) { 
 					PlayerCamera.Instance.targetsFollow = followTargetsEnter;
@@ -199,7 +198,8 @@ public class EvilKing : EnemyBase {
 			InitState();
 		}
 		
-		if (chargeTimer > 0) {
+		// Only chasing counts toward the next charge.
+		if (chargeTimer > 0 && stateCurrent == State.CHASE) {
 			chargeTimer -= Time.deltaTime;
 		}
 		

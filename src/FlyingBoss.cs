@@ -258,9 +258,7 @@ public class FlyingBoss : Enemy
                                 if (projectile != null)
                                 {
                                     projectile.Owner = gameObject;
-                                    // The thrown projectile is given attackDamage as well;
-                                    // shootDamage is not read here.
-                                    projectile.damage = attackDamage;
+                                    projectile.damage = shootDamage;
                                 }
                             }
                         }

@@ -68,7 +68,8 @@ public class FlyingEnemyController : MonoBehaviour {
 		if (weapon != null) {
 			firingQuantity = blockCurrent.firingQuantity;
 			weaponTimer = blockCurrent.attackDelay;
-			FireWeapon();
+			// With no delay it fires at once; otherwise Update fires once the delay has run out.
+			if (weaponTimer <= 0f) FireWeapon();
 		}
 	}
 	

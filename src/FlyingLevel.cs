@@ -71,11 +71,13 @@ public class FlyingLevel : MonoBehaviour {
 				index = currentBlockIndex;
 				currentBlockIndex++;		
 			}	
-			// Reaching the end of the list resets the index and returns null, which marks the end
-			// of a pass.
+			// Reaching the end of the list resets the index; an index past the last block returns
+			// null, which marks the end of a pass.
 			if (currentBlockIndex >= navBlocks.Count) {
 				currentBlockIndex = 0;
-				return null;
+				if (index >= navBlocks.Count) {
+					return null;
+				}
 			}
 			return navBlocks[index].go;
 		}

@@ -1919,10 +1919,10 @@ public class GameManager : MonoBehaviour
 	{
 		PlayGameServices.unlockAchievement("ACHIEVEMENT_ID_05", true);
 		
-		// A nightmare finish with no deaths also unlocks the golden god achievement.
+		// A nightmare finish with no deaths also unlocks the platinum god achievement.
 		if(deaths == 0)
 		{
-			PlayGameServices.unlockAchievement("ACHIEVEMENT_ID_06", true);
+			PlayGameServices.unlockAchievement("ACHIEVEMENT_ID_07", true);
 		}
 	}
 	

@@ -88,8 +88,8 @@ public class Gate:MonoBehaviour {
 	}
 	
 	void OnTriggerEnter(Collider other) {
-		// One key is taken per entry, unlike CrystalLock, which takes every owned key.
-		if(lockNumber >= 0 && lockNumber < LevelManager.Instance.currentLevel.keyLocks.Length && keyLock.owned > 0 && other.transform.tag == "Player") {
+		// One key is taken per entry while the lock needs keys, unlike CrystalLock, which takes every owned key.
+		if(lockNumber >= 0 && lockNumber < LevelManager.Instance.currentLevel.keyLocks.Length && keyLock.owned > 0 && keyLock.required > 0 && other.transform.tag == "Player") {
 			LevelManager.Instance.ActiveKeySet(string.Empty);
 			keyLock.owned--;
 			keyLock.required--;

@@ -32,6 +32,7 @@ public class Harlot : EnemyBase {
 	
 	void OnEnable() {
 		// Lock the boss key doors:
+		if (!isTheBoss) return;
 		keysLocked = true;
 		// Every keyForLocks index must exist in keyLocks.
 		for (int i = 0; i < keyForLocks.Length; i++) { 

@@ -133,7 +133,7 @@ public class LevelTeleport : MonoBehaviour {
 		}
 		
 		// Activation of the linked end also activates this end.
-		if(!visible && linkedTeleport.activated)
+		if(!visible && linkedTeleport != null && linkedTeleport.activated)
 		{
 			Activate();
 		}

@@ -21,7 +21,8 @@ public class Lock : MonoBehaviour
 	
 	void Start() 
 	{
-		keyLock = LevelManager.Instance.currentLevel.keyLocks[lockNumber];
+		if(lockNumber >= 0)
+			keyLock = LevelManager.Instance.currentLevel.keyLocks[lockNumber];
 		myAnimation = (Animation)GetComponentInChildren(typeof(Animation));
 		
 		// Locks already open at load are removed, so their open animation never replays.
@@ -101,8 +102,9 @@ public class Lock : MonoBehaviour
 	{
 		if(lockNumber >= 0 && lockNumber < LevelManager.Instance.currentLevel.keyLocks.Length)
 		{
-	        // Each contact by the player spends one key and lowers required by one.
-	        if(keyLock.owned > 0 && other.transform.tag == "Player")
+	        // Each contact by the player spends one key and lowers required by one, while the lock
+	        // still needs keys.
+	        if(keyLock.owned > 0 && keyLock.required > 0 && other.transform.tag == "Player")
 	        {
 	            LevelManager.Instance.ActiveKeySet("");
 				keyLock.owned -= 1;

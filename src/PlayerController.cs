@@ -772,7 +772,8 @@ public class PlayerController : MonoBehaviour
             }
 
             inMeleeAttack = true;
-            meleeWeaponTrail.Emit = true;
+            if(meleeWeaponTrail != null)
+                meleeWeaponTrail.Emit = true;
 
             return true;
         }

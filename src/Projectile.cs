@@ -31,6 +31,7 @@ public class Projectile : MonoBehaviour
 	private float skinWidth = .1f;
 	
 	private bool stopped = false;
+	private bool exploded = false;
 	
 	private GameObject owner;
 	public GameObject Owner { get { return owner; } set { owner = value; } }
@@ -187,6 +188,9 @@ public class Projectile : MonoBehaviour
 	
 	void OnCollided (GameObject go, Vector3 position, Quaternion rotation)
 	{
+		// A shot that has exploded hits nothing more before it is gone.
+		if(exploded) return;
+		
 		if(damage > 0)
 		{
 			// create a ray and raycast
@@ -216,6 +220,9 @@ public class Projectile : MonoBehaviour
 	
 	void Explode (Vector3 position, Quaternion rotation)
 	{
+		if(exploded) return;
+		exploded = true;
+		
 		if(sfxImpact.Length > 0)
 		{
 			AudioManager.Instance.PlaySnd(sfxImpact[Random.Range(0, sfxImpact.Length)], sfxVolume);

@@ -6,6 +6,6 @@ public class ShakeScreen : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Runs a single shake as soon as the object starts.
-		LevelManager.Instance.ShakeScreen(0.25f, 0.5f);
+		LevelManager.Instance.ShakeScreen(intensity, time);
 	}
 }

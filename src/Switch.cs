@@ -10,12 +10,12 @@ public class Switch : MonoBehaviour {
 	KeyLock keyLock;
 	
 	void Start () {
-		// keyForLock must be a valid index into the level's keyLocks.
-		keyLock = LevelManager.Instance.currentLevel.keyLocks[keyForLock];
+		// keyForLock is an index into the level's keyLocks, or -1 for a switch tied to no lock.
+		if (keyForLock>=0) keyLock = LevelManager.Instance.currentLevel.keyLocks[keyForLock];
 		myAnimation = GetComponentInChildren<Animation>();
 		// If the lock is already satisfied, the switch shows as thrown and loses its activation
 		// target.
-		if (keyLock.required<=0) {
+		if (keyForLock>=0 && keyLock.required<=0) {
 			playAnimation = true;
 			myAnimation.Play();
 			gameObject.layer = 0;

@@ -24,6 +24,7 @@ public class TeleportBossDefeat : MonoBehaviour {
 	public GameObject gemObj;
 	
 	void Start() {
+		if (gemObj==null) return;
 		// The gem starts visible only if this lock was already cleared.
 		if (lockNumber!=-1 && LevelManager.Instance.currentLevel.keyLocks[lockNumber].required<=0)
 			gemObj.SetActive(true);
@@ -45,9 +46,8 @@ public class TeleportBossDefeat : MonoBehaviour {
 				else if (!activated) {
 					activated = true;
 					Destroy(destroyTeleporter);
-					// Writing saveLevel records the lock as cleared, so lockNumber must be a valid
-					// index here.
-					LevelManager.Instance.saveLevel.keyLocks[lockNumber].required=0;
+					// Writing saveLevel records the lock as cleared, when there is one.
+					if (lockNumber!=-1) LevelManager.Instance.saveLevel.keyLocks[lockNumber].required=0;
 					// offset is in the target's local space. It is rotated by the target's
 					// rotation before being added.
 					LevelManager.Instance.playerTransform.position = teleportTo.position + teleportTo.rotation * offset;
@@ -83,6 +83,6 @@ public class TeleportBossDefeat : MonoBehaviour {
 	}
 	
 	void OnTriggerEnter (Collider other) {
-		valid = true;
+		if (other.tag == "Player") valid = true;
 	}
 }

@@ -243,7 +243,7 @@ public class BossTests
 			king.dialogIntroPrefab = dialog;
 			king.bossIntroPrefab = king.lightningEffectPrefab = EngineHost.NewPrefab("Effect");
 			king.wings = Child(king, "Wings");
-			king.playerMoveToEnter = new GameObject("PlayerSpot").transform;
+			// No playerMoveToEnter: the king has no spot to turn toward when beaten.
 			king.sfxLaugh = king.introMusic = Sfx;
 			king.chargeTime = 100f; king.summonFrequency = 1e9f;
 			king.isTheBoss = true;

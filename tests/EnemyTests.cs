@@ -170,10 +170,58 @@ public class EnemyTests
 	}
 
 	[Fact]
-	public void J30_LimitedEnemiesKeepToTheCapAndGoWithTheirParent()
+	public void J30_AnEnemyWithNoWindUpStrikesInEveryAttackItChains()
 	{
 		Scenes.Boot();
-		EnemyBase parent = null;
+		Random.seed = 0; // the first attack is followed by another
+		EnemyBase enemy = null;
+		LevelManager lm = Scenes.LoadLevel(() => {
+			enemy = NewEnemy("Brute", new Vector3(0f, 0f, 1.5f));
+			enemy.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+			enemy.attackRange = 2f;
+			enemy.attackTime = 0f;
+		});
+		Assert.True(StepUntil(() => enemy.stateCurrent == Enemy.State.ATTACK, 10));
+		Assert.True(StepUntil(() => enemy.stateCurrent != Enemy.State.ATTACK, 150));
+		Assert.Equal(80f, HeroHealth(lm));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void J30_AResurrectingEnemyComesBackOnResetHoldingItsLockOnceAndChasesAgain()
+	{
+		GameManager gm = Scenes.Boot();
+		gm.levels[0].keyLocks[0].required = 0;
+		EnemyBase enemy = null;
+		LevelManager lm = Scenes.LoadLevel(() => {
+			enemy = NewEnemy("Revenant", new Vector3(0f, 0f, 12f));
+			enemy.resurrectOnReset = enemy.keysLockOnStart = true;
+			enemy.keyForLocks = new int[] { 0 };
+		});
+		KeyLock door = lm.currentLevel.keyLocks[0];
+		Assert.Equal(1, door.required);
+		Hit(enemy, 1000f);
+		Assert.True(StepUntil(() => !enemy.renderer.enabled, 200));
+		Assert.Equal(0, door.required);
+
+		lm.ResetObjects();
+		lm.playerTransform.position = new Vector3(0f, 0f, 6f);
+		Assert.True(StepUntil(() => enemy.stateCurrent == Enemy.State.CHASE, 100));
+		EngineHost.Step(20);
+		Assert.True(enemy.GetComponent<NavMeshAgent>().enabled && enemy.transform.position.z < 11.5f);
+		Assert.Equal(1, door.required);
+		Hit(enemy, 1000f);
+		Assert.True(StepUntil(() => !enemy.renderer.enabled, 200));
+		Assert.Equal(0, door.required);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void J30_LimitedEnemiesKeepToTheCapAndGoWithTheirParent()
+	{
+		GameManager gm = Scenes.Boot();
+		gm.levels[0].tasks[1] = true;
+		EnemyBase parent = null, done = null;
 		var limited = new List<EnemyBase>();
 		LevelManager lm = Scenes.LoadLevel(() => {
 			LevelManager.Instance.limitedEnemyMax = 2;
@@ -184,9 +232,13 @@ public class EnemyTests
 				limited.Add(NewEnemy("Imp" + i, new Vector3(3f * i, 0f, 50f)));
 				limited[i].limitedEnemy = true;
 			}
+			// One whose task is done is gone at once, and takes no slot from the others.
+			done = NewEnemy("DoneImp", new Vector3(-3f, 0f, 50f));
+			done.limitedEnemy = true;
+			done.taskNum = 1;
 		});
 		Assert.Equal(2, lm.limitedEnemyCount);
-		Assert.True(limited[2] == null);
+		Assert.True(limited[2] == null && done == null);
 		// The refused imp still gets its first Update before the deferred Destroy, and trips on its unset mover.
 		Assert.All(EngineHost.Exceptions, e => Assert.Contains("EnemyBase.Update", e.StackTrace));
 		EngineHost.Exceptions.Clear();

@@ -100,7 +100,8 @@ public class FlyingTests
 
 	static EnemyPath Route(UniPath path) { return new EnemyPath { movePath = path, velocity = 20f, lookMode = ORLookMode.Target }; }
 
-	// A wave of one enemy, around the hero: in from ahead, two attack runs across (firing between the cue points), out.
+	// A wave of one enemy, around the hero: in from ahead, two attack runs across (firing between the cue points, once
+	// the attack delay after each AttackStart has passed), out.
 	static GameObject Wave()
 	{
 		GameObject enemy = EngineHost.NewPrefab("Enemy");
@@ -116,6 +117,7 @@ public class FlyingTests
 		eb.objectPrefab = enemy;
 		eb.attackLoopMin = eb.attackLoopMax = 1;
 		eb.firingDelay = 0.2f;
+		eb.attackDelay = 0.3f;
 		UniPath attack = Path(wave, new Vector3(10f, 0f, 20f), new Vector3(-10f, 0f, 20f));
 		attack.cuePoints.Add(new ORCuePoint(0.2f, "AttackStart"));
 		attack.cuePoints.Add(new ORCuePoint(0.8f, "AttackEnd"));
@@ -187,6 +189,23 @@ public class FlyingTests
 		NavigationBlock[] left = Blocks();
 		Assert.Equal(new[] { "Block(Clone)", "End(Clone)" }, left.OrderBy(b => b.blockDepth).Select(b => b.name));
 		Assert.Equal(flm.playerDepth - flm.retainDepth, left.Min(b => b.blockDepth));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void J48_InLinearOrderTheLevelDealsEachOfItsBlocksInTurn()
+	{
+		Scenes.Boot();
+		GameObject second = Straight("Second");
+		LoadFlying("Portal", 20f, Straight("First"), Straight("Block"), 300f, () => {
+			FlyingLevel level = (FlyingLevel)Object.FindObjectOfType(typeof(FlyingLevel));
+			level.linearOrder = true;
+			level.navBlocks.Add(new NavBlock { go = second, frequency = { 1 } });
+			FlyingLevelManager.Instance.straightStartMin = 0;
+		});
+		EngineHost.Step(5);
+		Assert.Equal(new[] { "First(Clone)", "Block(Clone)", "Second(Clone)", "Block(Clone)" },
+			Blocks().Where(b => b.blockDepth > 0).OrderBy(b => b.blockDepth).Take(4).Select(b => b.name));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -268,7 +287,7 @@ public class FlyingTests
 			return Object.FindObjectOfType(typeof(EnemyBlock)) != null && Object.FindObjectOfType(typeof(FlyingEnemyController)) == null;
 		});
 		Assert.Equal(new[] { "end", "AttackStart", "AttackEnd", "end", "AttackStart", "AttackEnd", "end", "end" }, cues);
-		Assert.All(shotsAt, n => Assert.True(n == 1 || n == 2 || n == 5));
+		Assert.All(shotsAt, n => Assert.True(n == 2 || n == 5));
 		Assert.Contains(2, shotsAt);
 		Assert.Contains(5, shotsAt);
 		Assert.Empty(EngineHost.Exceptions);
@@ -303,7 +322,7 @@ public class FlyingTests
 		LevelManager lm = LevelManager.Instance;
 
 		StepUntil(() => Shots().Any(s => s.Owner == boss.gameObject));
-		Assert.Equal(boss.attackDamage, Shots().First(s => s.Owner == boss.gameObject).damage);
+		Assert.Equal(boss.stateCurrent == Enemy.State.SHOOT ? boss.shootDamage : boss.attackDamage, Shots().First(s => s.Owner == boss.gameObject).damage);
 		StepUntil(() => !lm.disableInput);
 		Assert.True(boss.transform.position.z > 60f);
 		Hit(boss.gameObject, 40f);

@@ -244,11 +244,12 @@ public class HeroTests
 	}
 
 	[Fact]
-	public void ExplosionHurtsWhatIsTaggedInRange_TheOwnerExcepted()
+	public void ExplosionHurtsWhatIsTaggedInRange_TheOwnerExcepted_AndAShotHitsOnce()
 	{
 		Scenes.Boot();
 		GameObject blast = EngineHost.NewPrefab("Blast");
 		blast.AddComponent<DamageRadius>().radius = 3f;
+		GameObject flash = EngineHost.NewPrefab("Flash");
 		GameObject owner = null, near = null, far = null, untagged = null;
 		Scenes.LoadLevel(() => {
 			owner = Target("Owner", new Vector3(10f, 0f, 10f));
@@ -272,6 +273,29 @@ public class HeroTests
 		Assert.Equal(75f, near.GetComponent<HealthController>().health);
 		Assert.Equal(100f, far.GetComponent<HealthController>().health);
 		Assert.Equal(100f, untagged.GetComponent<HealthController>().health);
+
+		// A shot so fast that it passes the wall between two steps: its swept ray finds the wall and sets it back
+		// against it.
+		GameObject wall = null;
+		EngineHost.Build(() => {
+			wall = Target("Wall", new Vector3(-10f, 0f, 0f));
+			wall.layer = 8;
+			GameObject fast = new GameObject("Fast");
+			fast.transform.position = new Vector3(-10f, 0f, 10f);
+			fast.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+			fast.AddComponent<SphereCollider>().isTrigger = true;
+			fast.AddComponent<Rigidbody>().useGravity = false;
+			Projectile fastShot = fast.AddComponent<Projectile>();
+			fastShot.Owner = fast;
+			fastShot.damage = 25f;
+			fastShot.speed = 10000f;
+			fastShot.layerMask = 1 << 8;
+			fastShot.explosion = flash;
+		});
+		EngineHost.Step(5);
+		Assert.Null(GameObject.Find("Fast"));
+		Assert.Equal(75f, wall.GetComponent<HealthController>().health);
+		Assert.Single((Transform[])Object.FindObjectsOfType(typeof(Transform)), t => t.name == "Flash(Clone)");
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

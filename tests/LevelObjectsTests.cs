@@ -119,13 +119,24 @@ public class LevelObjectsTests
 	{
 		GameManager gm = Scenes.Boot();
 		gm.levels[0].keyLocks = Locks(5);
-		GameObject sw = null, crystalKey = null, left = null, right = null;
+		GameObject sw = null, crystalKey = null, left = null, right = null, lever = null;
 		MultiLock multi = null;
+		Lock loose = null, door = null;
 		LevelManager lm = Scenes.LoadLevel(() => {
 			sw = Go("Switch", 5f);
 			Anim(sw, "thrown");
 			Go("Activator", 5f, sw.transform).AddComponent<ActivateIt>().target = sw;
 			sw.AddComponent<Switch>().keyForLock = 1;
+			lever = Go("Lever", -20f);
+			Anim(lever, "thrown");
+			Go("Activator", -20f, lever.transform).AddComponent<ActivateIt>().target = lever;
+			lever.AddComponent<Switch>(); // tied to no lock
+			loose = Trigger("LooseLock", -20f).AddComponent<Lock>();
+			Anim(loose.gameObject, "open");
+			loose.lockNumber = -1;
+			door = Trigger("Door", -10f).AddComponent<Lock>();
+			Anim(door.gameObject, "open");
+			door.sfxOpen = new AudioClip[0];
 			CrystalLock crystal = Trigger("Crystal", 20f).AddComponent<CrystalLock>();
 			crystal.lockNumber = new[] { 2 };
 			crystal.keyObject = new[] { crystalKey = Go("CrystalKey", 20f) };
@@ -159,6 +170,17 @@ public class LevelObjectsTests
 		Assert.True(crystalKey.activeSelf && right.activeSelf && multi == null);
 		Assert.True(locks[3].required == 0 && locks[4].required == 0); // MultiLock opened its last lock, then AllBossesDead its own
 		Assert.False(lm.disableInput || PlayerCamera.Instance.IsLooking());
+
+		Assert.True(loose == null); // a lock with no number is open from the start
+		Hit(lever, 10f);
+		EngineHost.Step();
+		Assert.True(lever.animation.IsPlaying("thrown"));
+		lm.playerObject.SendMessage("OnCollectGateKey", 0f, SendMessageOptions.DontRequireReceiver);
+		lm.playerObject.SendMessage("OnCollectGateKey", 0f, SendMessageOptions.DontRequireReceiver);
+		Walk(-10f);
+		Walk(0f);
+		Walk(-10f); // back while it still opens: the spare key is kept
+		Assert.True(locks[0].required == 0 && locks[0].owned == 1 && door.animation.IsPlaying("open"));
 		Clean();
 	}
 
@@ -180,7 +202,7 @@ public class LevelObjectsTests
 		GameManager gm = Scenes.Boot();
 		gm.levels[0].keyLocks = Locks(3);
 		LevelTeleport a = null, b = null;
-		TeleportBossDefeat defeat = null;
+		TeleportBossDefeat defeat = null, pit = null;
 		HealthController boss = null;
 		LevelManager lm = Scenes.LoadLevel(() => {
 			a = Pad("PadA", 10f, true);
@@ -194,6 +216,11 @@ public class LevelObjectsTests
 			defeat.lockNumber = 2;
 			defeat.delayCompleted = 0.5f;
 			defeat.enemies = new[] { boss = Go("Boss", 80f).AddComponent<HealthController>() };
+			Pad("Lone", 110f, false); // hidden, with no linked pad
+			pit = Fill(Trigger("Pit", 90f).AddComponent<TeleportBossDefeat>()); // no lock, no one to beat
+			pit.teleportTo.position = new Vector3(-40f, 0f, 0f);
+			pit.enemies = new HealthController[0];
+			Trigger("Crate", 90f).AddComponent<Rigidbody>().useGravity = false; // it does not set the pit off
 		});
 		Transform hero = lm.playerTransform;
 		Assert.False(b.theBase.activeSelf);
@@ -221,6 +248,10 @@ public class LevelObjectsTests
 		Assert.True(defeat.destroyTeleporter == null && !defeat.gemObj.activeSelf && gm.levels[0].keyLocks[2].required == 0);
 		EngineHost.Step(30);
 		Assert.True(defeat.gemObj.activeSelf);
+
+		Walk(90f);
+		EngineHost.Step();
+		Near(new Vector3(-40f, 0f, 0f), hero.position);
 		Clean();
 	}
 
@@ -353,6 +384,7 @@ public class LevelObjectsTests
 		EngineHost.Step(30);
 		Assert.True(step == null);
 
+		Walk(4f); // off the checkpoint, whose trigger would take the shot first
 		Animation later = null;
 		EngineHost.Build(() => {
 			later = Trap();

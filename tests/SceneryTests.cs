@@ -185,6 +185,7 @@ public class SceneryTests
 		Assert.False(Gone(faded));
 		EngineHost.Step(12);
 		Assert.InRange(dustPiece.material.color.a, 0.1f, 0.9f);
+		Assert.Single(faded.GetComponentsInChildren<iTween>()); // the fade was started once
 		EngineHost.Step(20);
 		Assert.True(Gone(faded));
 		Assert.False(Gone(dust));
