@@ -13,16 +13,16 @@ public class ActivateIt : MonoBehaviour {
 		saveLayer = target.layer;
 		// Takes the lowest set bit of the mask as the layer index, e.g. a mask of 8 (binary 1000)
 		// gives layer 3; an empty mask gives 32.
-		int count = (int) changeToLayer;
+		int mask = (int) changeToLayer;
 		layer = 0;
 		while (layer < 32) 
 		{
-			if (count % 2 != 0) 
+			if (mask % 2 != 0) 
 			{
 				break;
 			}
 			layer++;
-			count = count >> 1;
+			mask = mask >> 1;
 		}
 	}
 	

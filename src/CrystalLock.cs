@@ -24,20 +24,20 @@ public class CrystalLock:MonoBehaviour {
 		currentLevel = LevelManager.Instance.currentLevel;
 		unlocked = new bool[lockNumber.Length];
 
-		int tempCount = 0;
+		int openCount = 0;
 		for(int i=0; i<lockNumber.Length; i++) {
 			if(lockNumber[i] < 0 || currentLevel.keyLocks[lockNumber[i]].required <= 0) {
-				tempCount++;
+				openCount++;
 			}
 		}
 
 		// When every slot is already open at load, only this component is removed and the key
 		// objects keep their scene state.
-		if(tempCount == lockNumber.Length) {
+		if(openCount == lockNumber.Length) {
 			Destroy(this);
 		} else {
 			for(int i=0; i<lockNumber.Length; i++) {
-				tempCount++;
+				openCount++;
 				// All key objects are hidden here; Update shows the open ones again, slot by slot.
 				keyObject[i].SetActive(false);
 			}

@@ -19,7 +19,7 @@ public class EnemyBlock : MonoBehaviour {
 	private int objectsRemaining;
 	private int killCount;
 	private int projectilesRemaining;
-	private FlyingLevelManager FlyingLevelManager;
+	private FlyingLevelManager flyingLevelManager;
 	public float autoDestructTimer = 30f;
 	public List<EnemyPath> pathEnter = new List<EnemyPath>();
 	public List<EnemyPath> pathAttack = new List<EnemyPath>();

@@ -108,7 +108,7 @@ public class FlyingCamera : MonoBehaviour {
         // While the rounded rotation equals the start or final angle, the camera eases toward its
         // goal. At any angle in between, it snaps straight to it. For example, 229.6 rounds to
         // 230, which equals the default start, so that frame eases.
-        bool transitionComplete = Mathf.RoundToInt(rotation) != rotationStart && Mathf.RoundToInt(rotation) != rotationFinal;
+        bool inTransition = Mathf.RoundToInt(rotation) != rotationStart && Mathf.RoundToInt(rotation) != rotationFinal;
         if(target!=null) {
             Vector3 wantedPosition = new Vector3 (offset, height, -distance);
             // Turns the offset/height/-distance vector about world up by the current angle, then
@@ -116,7 +116,7 @@ public class FlyingCamera : MonoBehaviour {
             wantedPosition = Quaternion.AngleAxis(rotation, Vector3.up)*wantedPosition;
             wantedPosition = target.TransformPoint(wantedPosition);
 
-            if(transitionComplete) {
+            if(inTransition) {
                 transform.position = wantedPosition;
             } else {
                 // Each frame closes the fraction deltaTime*damping of the gap. With damping 5 at
@@ -129,7 +129,7 @@ public class FlyingCamera : MonoBehaviour {
                 lookTarget.y += offsetVert;
                 Quaternion wantedRotation = Quaternion.LookRotation(lookTarget- transform.position, target.up);
 
-                if(transitionComplete) {
+                if(inTransition) {
                     transform.rotation = wantedRotation;
                 } else {
                     transform.rotation = Quaternion.Slerp(transform.rotation, wantedRotation, Time.deltaTime*rotationDamping);

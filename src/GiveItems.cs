@@ -30,14 +30,14 @@ public class GiveItems:MonoBehaviour {
 				if(itemsCount[index] > 0) {
 					itemsCount[index]--;
 
-					Vector3 temp = transform.position;
-					temp.x += Random.Range(-0.4f, 0.4f);
-					temp.z += Random.Range(-0.4f, 0.4f);
+					Vector3 position = transform.position;
+					position.x += Random.Range(-0.4f, 0.4f);
+					position.z += Random.Range(-0.4f, 0.4f);
 
-					GameObject tempObject = Instantiate(items[index], temp, Quaternion.AngleAxis(Random.Range(0, 360), Vector3.up)) as GameObject;
+					GameObject item = Instantiate(items[index], position, Quaternion.AngleAxis(Random.Range(0, 360), Vector3.up)) as GameObject;
 					// X is widened by 200 on each side: with min 0 and max 100, the force x falls
 					// in -200..300.
-					tempObject.rigidbody.AddForce(new Vector3(	Random.Range(velocityMin.x - 200, velocityMax.x + 200),
+					item.rigidbody.AddForce(new Vector3(	Random.Range(velocityMin.x - 200, velocityMax.x + 200),
 							                                	Random.Range(velocityMin.y, velocityMax.y),
 							                                	Random.Range(velocityMin.z, velocityMax.z)));
 				}

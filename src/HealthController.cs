@@ -198,7 +198,7 @@ public class HealthController : MonoBehaviour
             audioManager.PlaySnd(sfxImpact[Random.Range(0, sfxImpact.Length)]);
         }
 
-        float val = health;
+        float healthBefore = health;
         // Capped at remaining health, so health never drops below zero and the popup shows the
         // damage actually taken.
         damage = Mathf.Min(health, rayAndHit.damage);
@@ -244,7 +244,7 @@ public class HealthController : MonoBehaviour
 
         // Death effects only on the hit that takes health from positive to zero, not on hits to an
         // already dead object.
-        if (val > 0 && health == 0f)
+        if (healthBefore > 0 && health == 0f)
         {
             if (lifeBar != null)
             {

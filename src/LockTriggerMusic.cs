@@ -10,8 +10,8 @@ public class LockTriggerMusic : MonoBehaviour {
 	/// <summary>
 	/// After a reset the lock is not checked for two frames.
 	/// </summary>
-	int waitRest = 2;
-	int waitRestCount = 0;
+	int waitReset = 2;
+	int waitResetCount = 0;
 	
 	// Use this for initialization
 	void Start () {
@@ -28,9 +28,9 @@ public class LockTriggerMusic : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if(waitRestCount > 0)
+		if(waitResetCount > 0)
 		{
-			waitRestCount--;
+			waitResetCount--;
 		}
 		else
 		{
@@ -53,6 +53,6 @@ public class LockTriggerMusic : MonoBehaviour {
 	void OnReset()
 	{
 		musicStarted = false;
-		waitRestCount = waitRest;
+		waitResetCount = waitReset;
 	}
 }

@@ -233,9 +233,9 @@ public class NavigationBlock : MonoBehaviour {
 	}
 	
 	public void AddNavBlock() {
-		NavBlock q = new NavBlock();
+		NavBlock navBlock = new NavBlock();
 		// Inserting at Count appends to the end.
-		navBlocks.Insert(navBlocks.Count, q);
+		navBlocks.Insert(navBlocks.Count, navBlock);
 	}
 	
 	/// <summary>
@@ -246,8 +246,8 @@ public class NavigationBlock : MonoBehaviour {
 	}
 	
 	public void AddNavBlockLeft() {
-		NavBlock q = new NavBlock();
-		navBlocksLeft.Insert(navBlocksLeft.Count, q);
+		NavBlock navBlock = new NavBlock();
+		navBlocksLeft.Insert(navBlocksLeft.Count, navBlock);
 	}
 	
 	public void DeleteNavBlockLeft(int i) {
@@ -255,8 +255,8 @@ public class NavigationBlock : MonoBehaviour {
 	}
 	
 	public void AddNavBlockRight() {
-		NavBlock q = new NavBlock();
-		navBlocksRight.Insert(navBlocksRight.Count, q);
+		NavBlock navBlock = new NavBlock();
+		navBlocksRight.Insert(navBlocksRight.Count, navBlock);
 	}
 	
 	public void DeleteNavBlockRight(int i) {
@@ -264,8 +264,8 @@ public class NavigationBlock : MonoBehaviour {
 	}
 	
 	public void AddAnimationObject() {
-		BlockObject q = new BlockObject();
-		animationObjects.Insert(animationObjects.Count, q);
+		BlockObject blockObject = new BlockObject();
+		animationObjects.Insert(animationObjects.Count, blockObject);
 	}
 	
 	public void DeleteAnimationObject(int i) {
@@ -273,8 +273,8 @@ public class NavigationBlock : MonoBehaviour {
 	}
 	
 	public void AddHiddenObject() {
-		BlockObject q = new BlockObject();
-		hiddenObjects.Insert(hiddenObjects.Count, q);
+		BlockObject blockObject = new BlockObject();
+		hiddenObjects.Insert(hiddenObjects.Count, blockObject);
 	}
 	
 	public void DeleteHiddenObject(int i) {

@@ -827,9 +827,9 @@ public class PlayerController : MonoBehaviour
         {
             flashObj.transform.parent = magicTransform;
 
-            GameObject obj = Instantiate(_prefabProjectile, magicTransform.position, myTransform.rotation) as GameObject;
+            GameObject projectileObj = Instantiate(_prefabProjectile, magicTransform.position, myTransform.rotation) as GameObject;
 
-            Projectile projectile = obj.GetComponent<Projectile>();
+            Projectile projectile = projectileObj.GetComponent<Projectile>();
             if (projectile != null)
             {
                 projectile.Owner = gameObject;
@@ -962,9 +962,9 @@ public class PlayerController : MonoBehaviour
     Vector3 ccVel;
 
 
-    public void ActivateCheckpoint(GameObject obj)
+    public void ActivateCheckpoint(GameObject checkpoint)
     {
-        checkpoints.Add(obj);
+        checkpoints.Add(checkpoint);
     }
 
     /// <summary>
