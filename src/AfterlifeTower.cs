@@ -38,7 +38,7 @@ public class AfterlifeTower : MonoBehaviour {
 	void Start () {
 		// The lock's owned count holds the last correctly lit tower, so a tower with sequenceNum
 		// at or below it starts lit.
-		currentSequenceNum = (int)LevelManager.Instance.currentLevel.keyLocks[lockNumber].owned;
+		currentSequenceNum = LevelManager.Instance.currentLevel.keyLocks[lockNumber].owned;
 		foreach (GameObject rune in runes)
 			iTween.ColorTo(rune, iTween.Hash("time", 0, "color", runeColorInactive));
 		if (LevelManager.Instance.currentLevel.completed || LevelManager.Instance.currentLevel.teleportActivated) {

@@ -24,7 +24,7 @@ public class CheckPoint : MonoBehaviour {
 				Instantiate( this.activateEffect, transform.position, Quaternion.identity );
 			}
 			// Unity objects convert to false when missing or destroyed.
-			if( (bool)this.sfxActivate )
+			if( this.sfxActivate )
 			{
 				AudioManager.Instance.PlaySnd(sfxActivate);
 			}

@@ -554,8 +554,7 @@ public class EnemyBase : Enemy
 		}
 		moveController.target = target;
 		Vector3 distance = myTransform.position - target.position;
-		float magnitude = distance.magnitude;
-		targetDistance = magnitude;
+		targetDistance = distance.magnitude;
 		// While waiting for resurrection, only the target and distance are refreshed and all state
 		// logic is skipped.
 		if(waitForResurrection)

@@ -98,7 +98,6 @@ public class HealthController : MonoBehaviour
                 {
                     renderHeight = renderer.bounds.extents.y;
                 }
-                renderer.enabled = renderer.enabled;
                 numRenderers++;
             }
             savedMaterials = new Material[numRenderers];
@@ -282,8 +281,6 @@ public class HealthController : MonoBehaviour
 
         if (rigidbody != null)
         {
-            Vector3 dir = rayAndHit.ray.direction;
-            dir.z = 0f;
             // Knockback is horizontal only: the ray's y is dropped and its x and z are kept.
             Vector3 force = new Vector3(rayAndHit.ray.direction.x, 0f, rayAndHit.ray.direction.z);
             rigidbody.AddForce(force * rayAndHit.force, ForceMode.Impulse);

@@ -851,7 +851,7 @@ public class PlayerController : MonoBehaviour
         levelManager.coinsCollected += (int)amount;
         if (FlyingLevelManager.Instance == null)
         {
-            levelManager.coins = (int)Mathf.Min((float)(gameManager.coinsMax), levelManager.coins + amount);
+            levelManager.coins = (int)Mathf.Min(gameManager.coinsMax, levelManager.coins + amount);
         }
     }
 
@@ -862,7 +862,7 @@ public class PlayerController : MonoBehaviour
 
     void OnCollectLife(float amount)
     {
-        gameManager.lives = (int)Mathf.Min((float)gameManager.livesMaxMax, gameManager.lives + amount);
+        gameManager.lives = (int)Mathf.Min(gameManager.livesMaxMax, gameManager.lives + amount);
         gameManager.SetSpecialConsumables();
     }
 

@@ -128,8 +128,7 @@ public class UndeadGirl : EnemyBase
 		}
 		
 		Vector3 dir = myTransform.position - target.position;
-		float dist = dir.magnitude;
-		targetDistance = dist;
+		targetDistance = dir.magnitude;
 
 		switch (stateCurrent) 
 		{
