@@ -210,7 +210,7 @@ public class FlyingTests
 	}
 
 	[Fact]
-	public void Issue4_ANavigationBlockPlacesTheNextBlockAtItsPathEnd()
+	public void J48_ANavigationBlockPlacesTheNextBlockAtItsPathEnd()
 	{
 		Scenes.Boot();
 		GameObject turn = Block("Turn", Vector3.zero, new Vector3(0f, 0f, 10f), new Vector3(10f, 0f, 20f));
@@ -275,7 +275,7 @@ public class FlyingTests
 	}
 
 	[Fact]
-	public void Issue4_AFlyingEnemysNavigatorReachesAttackStartAttackEndAndThePathsEnd()
+	public void J49_AFlyingEnemysNavigatorReachesAttackStartAttackEndAndThePathsEnd()
 	{
 		LoadEncounter();
 		List<int> shotsAt = new List<int>();
