@@ -37,7 +37,6 @@ public class CrystalLock:MonoBehaviour {
 			Destroy(this);
 		} else {
 			for(int i=0; i<lockNumber.Length; i++) {
-				openCount++;
 				// All key objects are hidden here; Update shows the open ones again, slot by slot.
 				keyObject[i].SetActive(false);
 			}
